@@ -24,7 +24,7 @@ namespace KNmCotraServer
         public static ServiceHost Iniciar(int puerto)
         {
             var host = new ServiceHost(typeof(KNmCotraWCF), new Uri("net.tcp://localhost:" + puerto));
-            host.AddServiceEndpoint(typeof(IKNmCotraWCF), new NetTcpBinding(SecurityMode.None), "IKNmCotraWCF");
+            host.AddServiceEndpoint(typeof(IKNmCotraWCF), new NetTcpBinding(SecurityMode.Transport), "IKNmCotraWCF");
             host.Open();
             return host;
         }

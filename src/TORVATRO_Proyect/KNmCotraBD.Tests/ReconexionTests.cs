@@ -4,6 +4,9 @@ using System.IO;
 using System.Runtime.InteropServices;
 using Xunit;
 
+// El servidor en proceso y los que se inician y terminan aquí no corren a la vez.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace KNmCotraBD.Tests
 {
     /// <summary>
@@ -62,6 +65,18 @@ namespace KNmCotraBD.Tests
                 object datos;
                 var ex = Assert.Throws<COMException>(() => cliente.Generic(new object[] { "metodo" }, out datos));
                 Assert.Contains("El tiempo de inactividad ha sido superado", ex.Message);
+            });
+        }
+
+        [Fact]
+        public void ProgramLogin_SinConexion_DevuelveFracaso()
+        {
+            TrasReiniciarElServidor("ana", cliente =>
+            {
+                object datos;
+                string error;
+                Assert.Equal(1, cliente.ProgramLogin(new object[] { "ana", "clave" }, out datos, out error));
+                Assert.NotEqual("", error);
             });
         }
 

@@ -283,13 +283,13 @@ namespace KNmCotraBD {
             {
                 p_data_out = 0;
                 p_txtError = comEx.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException timeoutEx)
             {
                 p_data_out = 0;
                 p_txtError = timeoutEx.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {

@@ -518,8 +518,8 @@ namespace KNmCotraBD {
         private object g_data_out;
         private string g_Txterror;
 
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_puerto;
         // == Atributos auxiliares
 
         /// <summary>
@@ -527,19 +527,19 @@ namespace KNmCotraBD {
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = pStServidor;
+            g_puerto = pStPuerto;
 
-            var factory = new KactusDiscovery.ServiceWrapper<KNmCotraBD.ServiceReference.IKNmCotraWCF>(valueA, valueB);
+            var factory = new KactusDiscovery.ServiceWrapper<KNmCotraBD.ServiceReference.IKNmCotraWCF>(pStServidor, pStPuerto);
             com = factory.Channel;
         }
 
@@ -571,7 +571,7 @@ namespace KNmCotraBD {
     [ComVisible(true)]
     public interface IKNmCotra
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStPuerto);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 
         int Generic(object pDataIN, out object pDataOUT);

@@ -144,7 +144,7 @@ namespace KNmCotraBD {
             }
             catch (TimeoutException timeoutEx)
             {
-                throw new System.Runtime.InteropServices.COMException(timeoutEx.GetType().FullName + this.Message);
+                throw new System.Runtime.InteropServices.COMException(timeoutEx.GetType().FullName + this.MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -169,7 +169,7 @@ namespace KNmCotraBD {
             }
             catch (TimeoutException timeoutEx)
             {
-                throw new System.Runtime.InteropServices.COMException(timeoutEx.GetType().FullName + this.Message);
+                throw new System.Runtime.InteropServices.COMException(timeoutEx.GetType().FullName + this.MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -194,7 +194,7 @@ namespace KNmCotraBD {
             }
             catch (TimeoutException timeoutEx)
             {
-                throw new System.Runtime.InteropServices.COMException(timeoutEx.GetType().FullName + this.Message);
+                throw new System.Runtime.InteropServices.COMException(timeoutEx.GetType().FullName + this.MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -219,7 +219,7 @@ namespace KNmCotraBD {
             }
             catch (TimeoutException timeoutEx)
             {
-                throw new System.Runtime.InteropServices.COMException(timeoutEx.GetType().FullName + this.Message);
+                throw new System.Runtime.InteropServices.COMException(timeoutEx.GetType().FullName + this.MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -243,7 +243,7 @@ namespace KNmCotraBD {
             }
             catch (TimeoutException timeoutEx)
             {
-                throw new System.Runtime.InteropServices.COMException(timeoutEx.GetType().FullName + this.Message);
+                throw new System.Runtime.InteropServices.COMException(timeoutEx.GetType().FullName + this.MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -327,11 +327,11 @@ namespace KNmCotraBD {
             }
             catch (CommunicationException comEx)
             {
-                throw new System.Runtime.InteropServices.COMException(comEx.GetType().FullName + this.Message);
+                throw new System.Runtime.InteropServices.COMException(comEx.GetType().FullName + this.MensajeInactividad);
             }
             catch (TimeoutException timeoutEx)
             {
-                throw new System.Runtime.InteropServices.COMException(timeoutEx.GetType().FullName + this.Message);
+                throw new System.Runtime.InteropServices.COMException(timeoutEx.GetType().FullName + this.MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -351,11 +351,11 @@ namespace KNmCotraBD {
             }
             catch (CommunicationException comEx)
             {
-                throw new System.Runtime.InteropServices.COMException(comEx.GetType().FullName + "  " + this.Message);
+                throw new System.Runtime.InteropServices.COMException(comEx.GetType().FullName + "  " + this.MensajeInactividad);
             }
             catch (TimeoutException timeoutEx)
             {
-                throw new System.Runtime.InteropServices.COMException(timeoutEx.GetType().FullName + "  " + this.Message);
+                throw new System.Runtime.InteropServices.COMException(timeoutEx.GetType().FullName + "  " + this.MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -376,11 +376,11 @@ namespace KNmCotraBD {
             }
             catch (CommunicationException comEx)
             {
-                throw new System.Runtime.InteropServices.COMException(comEx.GetType().FullName + "  " + this.Message);
+                throw new System.Runtime.InteropServices.COMException(comEx.GetType().FullName + "  " + this.MensajeInactividad);
             }
             catch (TimeoutException timeoutEx)
             {
-                throw new System.Runtime.InteropServices.COMException(timeoutEx.GetType().FullName + "  " + this.Message);
+                throw new System.Runtime.InteropServices.COMException(timeoutEx.GetType().FullName + "  " + this.MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -406,11 +406,11 @@ namespace KNmCotraBD {
             }
             catch (CommunicationException comEx)
             {
-                throw new System.Runtime.InteropServices.COMException(comEx.GetType().FullName + "  " + this.Message);
+                throw new System.Runtime.InteropServices.COMException(comEx.GetType().FullName + "  " + this.MensajeInactividad);
             }
             catch (TimeoutException timeoutEx)
             {
-                throw new System.Runtime.InteropServices.COMException(timeoutEx.GetType().FullName + "  " + this.Message);
+                throw new System.Runtime.InteropServices.COMException(timeoutEx.GetType().FullName + "  " + this.MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -433,11 +433,11 @@ namespace KNmCotraBD {
             }
             catch (CommunicationException comEx)
             {
-                throw new System.Runtime.InteropServices.COMException(comEx.GetType().FullName + "  " + this.Message);
+                throw new System.Runtime.InteropServices.COMException(comEx.GetType().FullName + "  " + this.MensajeInactividad);
             }
             catch (TimeoutException timeoutEx)
             {
-                throw new System.Runtime.InteropServices.COMException(timeoutEx.GetType().FullName + "  " + this.Message);
+                throw new System.Runtime.InteropServices.COMException(timeoutEx.GetType().FullName + "  " + this.MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -458,11 +458,11 @@ namespace KNmCotraBD {
             }
             catch (CommunicationException comEx)
             {
-                throw new System.Runtime.InteropServices.COMException(comEx.GetType().FullName + "  " + this.Message);
+                throw new System.Runtime.InteropServices.COMException(comEx.GetType().FullName + "  " + this.MensajeInactividad);
             }
             catch (TimeoutException timeoutEx)
             {
-                throw new System.Runtime.InteropServices.COMException(timeoutEx.GetType().FullName + "  " + this.Message);
+                throw new System.Runtime.InteropServices.COMException(timeoutEx.GetType().FullName + "  " + this.MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -511,7 +511,7 @@ namespace KNmCotraBD {
 
         #endregion "IKNmCotraBD"
 
-        private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        private string MensajeInactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         // == Atributos auxiliares
         private object g_data_in;

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using Midas;
 using System.ServiceModel;
-using System.Security.Cryptography;
 
 
 using KNmCotraBD.ServiceReference;
@@ -424,8 +423,7 @@ namespace KNmCotraBD {
             try
             {
                 object[] param = (object[])pDataIN;
-                var result = com.GenerarRMT(param);
-                return result;
+                return com.GenerarRMT(param);
             }
             catch (FaultException ex)
             {
